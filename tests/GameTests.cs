@@ -122,8 +122,10 @@ public class GameTests {
         Program.Command("wait 50");
         PickUp("Stoper");
         Vector3 frozen = enemy.transform.position;
-        Program.Command("wait 249");
-        Assert.Equal(frozen, enemy.transform.position);
+        for (int frame = 1; frame < 250; frame++) {
+            Program.Command("wait 1");
+            Assert.Equal(frozen, enemy.transform.position);
+        }
         Program.Command("wait 20");
         Assert.NotEqual(frozen, enemy.transform.position);
     }
