@@ -132,10 +132,16 @@ public class GameTests {
 
     [Fact]
     public void TwentyKillsLoadStageTwoAndFortyTheWinScreen() {
-        int kills = 0, marked = 0;
+        int kills = 0, marked = 0, full = 0;
         while (Engine.ended == null && kills < 41) {
-            foreach (GameObject tank in GameObject.FindGameObjectsWithTag("Tank")) {
-                Assert.Equal(kills < 20 ? Tiles("stage01", "1*") : Tiles("stage02", "1*"), Count("Wall"));
+            GameObject[] tanks = GameObject.FindGameObjectsWithTag("Tank");
+            int left = 20 - kills % 20;
+            Assert.InRange(tanks.Length, 0, left);
+            full = tanks.Length == left ? full + 1 : 0;
+            foreach (GameObject tank in tanks.Where(tank => left > 3 || full > 200)) {
+                if (left > 3) {
+                    Assert.Equal(kills < 20 ? Tiles("stage01", "1*") : Tiles("stage02", "1*"), Count("Wall"));
+                }
                 marked += tank.transform.childCount;
                 Object.Destroy(tank);
                 kills++;

@@ -105,7 +105,7 @@ public class GameManager : MonoBehaviour {
 
     void Update() {
         if (enemyCount > 0) {
-            if (canSpawn && currentEnemyCount < 4) {
+            if (canSpawn && currentEnemyCount < 4 && currentEnemyCount < enemyCount) {
                 int random = Random.Range(0, 100);
                 if (enemy1 == null) {
                     SpawnEnemyTank(out enemy1);
