@@ -37,7 +37,7 @@ public class GameManager : MonoBehaviour {
     private GameObject PlayerBase;
 
     private bool[] possibleSpawn;
-    private TextAsset fileName;
+    private TextAsset mapFile;
     private char[,] tileMap;
     private int possibleSpawnPosition;
     private int currentLevel;
@@ -197,7 +197,7 @@ public class GameManager : MonoBehaviour {
         CleanUp();
         possibleSpawn = new bool[size];
         tileMap = new char[size, size];
-        fileName = null;
+        mapFile = null;
         enemyCount = 20;
         player = Instantiate(playerTank, new Vector3(80f, 2.26f, -32f), Quaternion.identity);
         Camera.GetComponent<CameraMovment>().player = player;
@@ -218,12 +218,12 @@ public class GameManager : MonoBehaviour {
         Instantiate(Border, new Vector3(0f, 5f, 97.27f), Quaternion.identity, parentForBorder.transform).transform.Rotate(0f, 90f, 0f);
         Instantiate(Border, new Vector3(0f, 5f, -99f), Quaternion.identity, parentForBorder.transform).transform.Rotate(0f, 90f, 0f);
 
-        fileName = Resources.Load<TextAsset>(file);
-        var path = fileName.text;
+        mapFile = Resources.Load<TextAsset>(file);
+        var mapText = mapFile.text;
 
         for (int i = 0; i < size - 1; i++) {
             for (int j = 0; j < size - 1; j++) {
-                tileMap[i, j] = path[(i * 65 + j) + 2 * i];
+                tileMap[i, j] = mapText[(i * 65 + j) + 2 * i];
             }
         }
 
@@ -265,11 +265,11 @@ public class GameManager : MonoBehaviour {
     }
 
     private void AddPickUp(GameObject parent) {
-        GameObject Indicator = new GameObject();
-        Indicator.transform.parent = parent.transform;
+        GameObject holder = new GameObject();
+        holder.transform.parent = parent.transform;
 
-        GameObject pickUp = Instantiate(this.Indicator, parent.transform.position, parent.transform.rotation);
-        pickUp.transform.parent = Indicator.transform;
+        GameObject pickUp = Instantiate(Indicator, parent.transform.position, parent.transform.rotation);
+        pickUp.transform.parent = holder.transform;
         pickUp.transform.position += new Vector3(0f, 1.6f, -0.5f);
     }
 
