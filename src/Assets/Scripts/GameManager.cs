@@ -168,28 +168,24 @@ public class GameManager : MonoBehaviour {
         Destroy(PlayerBase);
         Destroy(player);
 
-        GameObject border = parentForBorder;
-        int count = border.transform.childCount;
-        for (int i = 0; i < count; i++) {
-            Destroy(border.transform.GetChild(i).gameObject);
+        int borderCount = parentForBorder.transform.childCount;
+        for (int i = 0; i < borderCount; i++) {
+            Destroy(parentForBorder.transform.GetChild(i).gameObject);
         }
 
-        GameObject wall = parentForWall;
-        int count1 = wall.transform.childCount;
-        for (int i = 0; i < count1; i++) {
-            Destroy(wall.transform.GetChild(i).gameObject);
+        int wallCount = parentForWall.transform.childCount;
+        for (int i = 0; i < wallCount; i++) {
+            Destroy(parentForWall.transform.GetChild(i).gameObject);
         }
 
-        GameObject pickUp = parentForPickUp;
-        int count2 = pickUp.transform.childCount;
-        for (int i = 0; i < count2; i++) {
-            Destroy(pickUp.transform.GetChild(i).gameObject);
+        int pickUpCount = parentForPickUp.transform.childCount;
+        for (int i = 0; i < pickUpCount; i++) {
+            Destroy(parentForPickUp.transform.GetChild(i).gameObject);
         }
 
-        GameObject surrounding = baseSurroundings;
-        int count3 = surrounding.transform.childCount;
-        for (int i = 0; i < count3; i++) {
-            Destroy(surrounding.transform.GetChild(i).gameObject);
+        int surroundingCount = baseSurroundings.transform.childCount;
+        for (int i = 0; i < surroundingCount; i++) {
+            Destroy(baseSurroundings.transform.GetChild(i).gameObject);
         }
     }
 
