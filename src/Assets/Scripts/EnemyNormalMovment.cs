@@ -42,14 +42,14 @@ public class EnemyNormalMovment : MonoBehaviour {
     private IEnumerator movmentDelay() {
         changeDirection = false;
 
-        int temp;
+        int newDirection;
         do {
-            temp = Random.Range(0, 4);
+            newDirection = Random.Range(0, 4);
         }
 
-        while (direction == temp);
+        while (direction == newDirection);
 
-        switch (temp) {
+        switch (newDirection) {
             case 0:
                 transform.rotation = Quaternion.LookRotation(Vector3.forward, Vector3.up);
                 movment = new Vector3(-0.7f, 0f, 0f);
